@@ -63,7 +63,7 @@ public class LyricsToken
     //Returns the corresponding chord value given an integer.
     //  |A | A#| B | C | C#| D | D#| E | F | F#| G | G#|
     //  | 0 | 1 | 2 | 3 | 4 | 5 | 6 | 7 | 8 | 9 | 10| 11|
-    public static string IntToChord(int value, bool useFlats)
+    public static string IntToChord(int value, bool useFlats = false)
     {
 
         //Transpose value range between -11 / 11
@@ -110,7 +110,7 @@ public class LyricsToken
         return "";
     }
 
-    public string getValue(int transposeOffset, bool useFlats)
+    public string getValue(int transposeOffset, bool useFlats = false)
     {
         if (Type == LyricsTokenType.CHORD)
         {

@@ -151,7 +151,7 @@ public partial class ShowSong
         {
             //Get key from playlist
             LyricsToken keyToken = new LyricsToken(playlist.PlaylistSets[playlistSetIndex][playlistSongIndex].Key);
-            if (keyToken.Type == LyricsTokenType.KEY & song.MusicKey.Type == LyricsTokenType.KEY)
+            if (keyToken.Type == LyricsTokenType.CHORD & song.MusicKey.Type == LyricsTokenType.CHORD)
             {
                 int capoValue;
                 try

@@ -5,12 +5,10 @@ using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using MusicUI.DalbedexComponents;
-using MusicUI.DalbedexComponents.Dialog;
 using MusicUI.Model;
 using MusicUI.Shared;
 using Radzen.Blazor;
 using System.Linq.Expressions;
-using static MusicUI.DalbedexComponents.Dialog.DalbedexDialogService;
 
 namespace MusicUI.Pages
 {

@@ -1,0 +1,9 @@
+namespace MusicUI.Model;
+public enum LyricsTokenType
+{
+    TEXT,
+    CHORD,
+    NEWLINE,
+    WHITESPACE,
+    TAG
+}
