@@ -65,6 +65,7 @@ namespace MusicUI.Shared
             builder.AddMarkupContent(27, "<label class=\"me-2\" for=\"columns\">Columns</label>");
             builder.OpenComponent<RadzenDropDown<IEnumerable<string>>>(28);
             builder.AddAttribute(29, "AllowClear", true);
+            builder.AddAttribute(29, "Multiple", true);
             builder.AddAttribute(30, "Placeholder", "Select...");
             builder.AddAttribute(31, "Data", DropdownColumnData);
             builder.AddAttribute(32, "Change", EventCallback.Factory.Create<object>(this, DropdownColumnsChange));
@@ -156,9 +157,10 @@ namespace MusicUI.Shared
             builder.CloseElement();
 
             builder.OpenElement(80, "tbody");
+            int shownCount = 0;
             foreach (SongDescriptor songDescriptor in songDescriptors)
             {
-                if (songDescriptor.ContainsSearchQuery(searchQueries, searchIsAnd))
+                if (songDescriptor.ContainsSearchQuery(searchQueries, searchIsAnd) && (showValue == -1 || shownCount++ < showValue))
                 {
                     Dictionary<string, string> entries = songDescriptor.GetPrintableEntries();
                     builder.OpenElement(81, "tr");
@@ -276,7 +278,7 @@ namespace MusicUI.Shared
 
         private async Task DropdownColumnsChange(object args)
         {
-            if (DropdownColumnValues.Count() == 0)
+            if (DropdownColumnValues == null || DropdownColumnValues.Count() == 0)
             {
                 DropdownColumnValues = SongDescriptor.GetMinimumPrintableEntries();
             }
