@@ -675,7 +675,8 @@ namespace MusicUI.Pages
             }
             else
             {
-                playlist.PlaylistSets[destinationSetIdx].Insert(destinationSongIdx, toMove);
+                //Moving forward, the song leaves an earlier set after the insert
+                playlist.PlaylistSets[destinationSetIdx].Insert(destinationSetIdx > oldSetIndex ? destinationSongIdx + 1 : destinationSongIdx, toMove);
                 playlist.PlaylistSets[oldSetIndex].RemoveAt(oldSongIndex);
                 Console.WriteLine("Move c3");
             }
