@@ -57,14 +57,16 @@ public class PdfTests
     [Fact]
     public void LongSongSwitchesToTwoColumnsAndTooLongSongGivesNull()
     {
-        string Lines(int n) => string.Join("\n", Enumerable.Range(0, n).Select(i => "line " + i));
-        var converter = new PDFConverter();
+        Song Lines(int n) => new Song
+        {
+            Tokens = Enumerable.Range(0, n).SelectMany(i => new[] { new LyricsToken { Value = "line " + i }, new LyricsToken("\n") }).SkipLast(1).ToList()
+        };
 
-        var page = SinglePage(converter.GetFromSingleSong(new SongDescriptor { Title = "Long" }, MakeSong(Lines(90), "C"), null!, null!, null!));
+        var page = SinglePage(new PDFConverter().GetFromSingleSong(new SongDescriptor { Title = "Long" }, Lines(90), null!, null!, null!));
 
         Assert.Contains(page.TC, t => t.T == "line 0" && t.X == 15);
         Assert.Contains(page.TC, t => t.T == "line 89" && t.X == 105);
-        Assert.Null(new PDFConverter().GetFromSingleSong(new SongDescriptor(), MakeSong(Lines(200), "C"), null!, null!, null!));
+        Assert.Null(new PDFConverter().GetFromSingleSong(new SongDescriptor(), Lines(200), null!, null!, null!));
     }
 
     [Fact]
