@@ -212,6 +212,7 @@ namespace MusicUI.Shared
         public async Task Refesh()
         {
             await Initialize();
+            StateHasChanged();
         }
 
         protected override async Task OnInitializedAsync()

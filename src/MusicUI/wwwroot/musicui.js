@@ -21,3 +21,12 @@ function SaveSingleSongAsPDF(title, pdfJson) {
     });
     doc.save(title + ".pdf");
 }
+
+// Lets the browser download bytes (Index's "Export all") as a file.
+function SaveBytesAsFile(fileName, bytes) {
+    const link = document.createElement("a");
+    link.href = URL.createObjectURL(new Blob([bytes], { type: "application/json" }));
+    link.download = fileName;
+    link.click();
+    URL.revokeObjectURL(link.href);
+}
