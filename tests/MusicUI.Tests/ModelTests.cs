@@ -54,4 +54,24 @@ public class SongTests
         Assert.Equal("Hello Am world", song.Tokens[4].Value);
         Assert.Equal("Am  C/E\nHello Am world\n(x2)", song.GetLyricsChords());
     }
+
+    [Fact]
+    public void DeepCopyTransposedOrRegeneratedLeavesTheOriginal()
+    {
+        var song = new Song();
+        song.GenerateTokensList("Am G");
+        song.UpdateKey("Am");
+        Song copy = song.DeepCopy();
+        copy.TransposeValue = 2;
+        copy.Update();
+        Assert.Equal("Bm A", copy.GetLyricsChords());
+        copy.GenerateTokensList("C");
+        Assert.Equal(("Am G", "Am"), (song.GetLyricsChords(), song.MusicKey.Value));
+
+        var songV2 = new Song_v2 { Tokens = { new LyricsToken("Am") }, MusicKey = new LyricsToken("Am") };
+        Song copyV2 = songV2.DeepCopy();
+        copyV2.TransposeValue = 2;
+        copyV2.Update();
+        Assert.Equal(("Am", "Am"), (songV2.Tokens[0].Value, songV2.MusicKey.Value));
+    }
 }

@@ -104,9 +104,9 @@ namespace MusicUI.Model {
         public int TransposeValue { get; set; }
         public Song DeepCopy() {
             Song copy = new();
-            copy.Tokens = this.Tokens;
+            copy.Tokens = JsonSerializer.Deserialize<List<LyricsToken>>(JsonSerializer.Serialize(this.Tokens))!;
             copy.TransposeValue = this.TransposeValue;
-            copy.MusicKey = this.MusicKey;
+            copy.MusicKey = JsonSerializer.Deserialize<LyricsToken>(JsonSerializer.Serialize(this.MusicKey))!;
             return copy;
         }
         public string GetLyricsChords() {

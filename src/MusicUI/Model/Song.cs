@@ -1,3 +1,4 @@
+using System.Text.Json;
 using System.Text.RegularExpressions;
 
 namespace MusicUI.Model;
@@ -9,7 +10,7 @@ public class Song
 
     public Song DeepCopy()
     {
-        return new Song { Tokens = Tokens, TransposeValue = TransposeValue, MusicKey = MusicKey };
+        return new Song { Tokens = JsonSerializer.Deserialize<List<LyricsToken>>(JsonSerializer.Serialize(Tokens))!, TransposeValue = TransposeValue, MusicKey = JsonSerializer.Deserialize<LyricsToken>(JsonSerializer.Serialize(MusicKey))! };
     }
 
     public string GetLyricsChords()
