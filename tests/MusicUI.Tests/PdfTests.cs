@@ -92,4 +92,16 @@ public class PdfTests
         Rect set2Bar = page.RC.Last();
         Assert.Equal(page.TC.Single(t => t.T == "Set 2").X, set2Bar.X);
     }
+
+    [Fact]
+    public void PlaylistTooLongForTwoColumnsStopsAtTheSmallestFontSize()
+    {
+        var playlist = new Playlist { PlaylistSets = new() { Enumerable.Range(0, 700).Select(_ => new PlaylistEntry { SongID = "a" }).ToList() } };
+        var songs = new List<SongDescriptor> { new() { ID = "a", Title = "Alpha" } };
+
+        var making = Task.Run(() => new PDFConverter().GetFromPlaylist(playlist, new PlaylistDescriptor { Name = "Big" }, songs));
+
+        Assert.True(making.Wait(TimeSpan.FromSeconds(10)), "the font size search did not end");
+        Assert.All(SinglePage(making.Result).TC.Skip(1), t => Assert.Equal(1, t.FS));
+    }
 }

@@ -341,7 +341,7 @@ public class PDFConverter
         //-------------------------------------------------
         double maxBodyHeight = Page.GetPageHeightInMM(PageFormat, PageOrientation) - TopMarginMM - BottomMarginMM - TitleToBodySpacingMM - GetCharHeigthInMM(TitleFontSize);
 
-        // This loop decreases the FontSize until all lines fit into two columns
+        // This loop decreases the FontSize until all lines fit into two columns, or down to the smallest size
         bool optimize = true;
         while (optimize)
         {
@@ -353,7 +353,7 @@ public class PDFConverter
             nLinesEstimation = 2 * nLinesEstimation;
 
             //Check the requirements:
-            if (nLinesEstimation >= nLines)
+            if (nLinesEstimation >= nLines || BodyFontSize <= 1)
             {
                 optimize = false;
             }
