@@ -141,6 +141,19 @@ public class PlaylistsTests : MusicUITestContext
     }
 
     [Fact]
+    public async Task ShowSongOfAnEntryPastTheStoredPlaylistIsNotFound()
+    {
+        await StoreLetterSongs("a");
+        await StorePlaylist("p", "Gig", new[] { "a" });
+        NavigateTo("/showsong?playlist=p&setindex=0&songindex=1");
+
+        var page = Render<ShowSong>();
+
+        page.WaitForAssertion(() => Assert.Equal("Page not found", page.Find("h1").TextContent));
+        Assert.Empty(page.FindAll("b"));
+    }
+
+    [Fact]
     public async Task ShowSongInPlaylistModeTransposesToKeyLessCapoAndSkipsEmptySets()
     {
         await StoreSongs((new SongDescriptor { ID = "a", Title = "A" }, MakeSong("Am G", "Am")),

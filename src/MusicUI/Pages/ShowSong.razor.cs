@@ -72,6 +72,8 @@ public partial class ShowSong
         bool songExists = false;
         bool playlistDescriptorExists = false;
         bool playlistExists = false;
+        songID = string.Empty;
+        playlistMode = false;
 
         Console.WriteLine("IN1");
 
@@ -108,7 +110,7 @@ public partial class ShowSong
                     {
                         playlistExists = true;
                         playlist = await Storage.LoadPlaylist(playlistID);
-                        songID = playlist.PlaylistSets[playlistSetIndex][playlistSongIndex].SongID;
+                        songID = playlist.PlaylistSets.ElementAtOrDefault(playlistSetIndex)?.ElementAtOrDefault(playlistSongIndex)?.SongID ?? string.Empty;
                     }
                 }
             }
