@@ -113,7 +113,7 @@ namespace MusicUI.Shared
                 builder.AddAttribute(62, "type", "checkbox");
                 builder.AddAttribute(63, "value", "");
                 builder.AddAttribute(64, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, (ChangeEventArgs e) => SongAllCheckboxChange(e)));
-                builder.AddAttribute(65, "checked", checkedSongs.Count == songDescriptors.Count);
+                builder.AddAttribute(65, "checked", checkedSongs.Count > 0 && checkedSongs.Count == songDescriptors.Count(songDescriptor => songDescriptor.ContainsSearchQuery(searchQueries, searchIsAnd)));
                 builder.CloseElement();
                 builder.CloseElement();
             }
