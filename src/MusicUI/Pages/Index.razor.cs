@@ -57,7 +57,8 @@ public partial class Index
     private async Task ImportAll(InputFileChangeEventArgs args)
     {
         using MemoryStream stream = new MemoryStream();
-        await args.File.OpenReadStream(args.File.Size).CopyToAsync(stream);
+        using Stream fileStream = args.File.OpenReadStream(args.File.Size);
+        await fileStream.CopyToAsync(stream);
         ExportImportAll? all = ExportImport.ConvertUTF8BytesToAll(stream.ToArray());
         if (all == null)
         {
