@@ -154,6 +154,29 @@ public class PlaylistsTests : MusicUITestContext
     }
 
     [Fact]
+    public async Task PdfOfASongTooLongForTwoColumnsSavesNothingAndThePagesGoOn()
+    {
+        // 64 lines, one of them wider than a column: PDFConverter gives null
+        var song = new Song { Tokens = Enumerable.Range(0, 64).SelectMany(i => new[] { new LyricsToken { Value = new string('a', 40) }, new LyricsToken("\n") }).ToList() };
+        await StoreSongs((new SongDescriptor { ID = "a", Title = "Long" }, song));
+        await StorePlaylist("p", "Gig", new[] { "a" });
+        NavigateTo("/showsong?playlist=p&setindex=0&songindex=0");
+        var showSong = Render<ShowSong>();
+        showSong.WaitForAssertion(() => Assert.Equal("Long", showSong.Find("h1").TextContent));
+
+        showSong.Find("button:contains('Save as PDF')").Click();
+        var showPlaylist = RenderShowPlaylist("p");
+        showPlaylist.Find("button:contains('Export PDF')").Click();
+        showPlaylist.Find("button:contains('Save lyrics as PDF')").Click();
+
+        Assert.Empty(JSInterop.Invocations["SaveSingleSongAsPDF"]);
+        showPlaylist.WaitForAssertion(() => Assert.Empty(showPlaylist.FindAll(".rz-dialog")));
+        showPlaylist.Find("button:contains('Export PDF')").Click();
+        showPlaylist.Find("button:contains('Save playlist as PDF')").Click();
+        Assert.Single(JSInterop.Invocations["SaveSingleSongAsPDF"]);
+    }
+
+    [Fact]
     public async Task ShowSongInPlaylistModeTransposesToKeyLessCapoAndSkipsEmptySets()
     {
         await StoreSongs((new SongDescriptor { ID = "a", Title = "A" }, MakeSong("Am G", "Am")),

@@ -725,6 +725,8 @@ namespace MusicUI.Pages
                     PDFConverter pdfConv = new PDFConverter();
                     var pdf = pdfConv.GetFromSingleSong(Utilities.GetSongDescriptorByID(playlistEntry.SongID,songDescriptors),song, playlistEntry.Key,
                                                                 playlistEntry.Capo, playlistEntry.Comment);
+                    //A song too long even for two columns gives no pdf
+                    if (pdf == null) return;
                     combinedPdf.Pages.AddRange(pdf.Pages);
                 }
             }

@@ -340,7 +340,7 @@ public partial class ShowSong
         //Create the pdf of a single song
         PDFConverter converter = new PDFConverter();
 
-        PDF pdf;
+        PDF? pdf;
         if (playlistMode == true)
         {
             pdf = converter.GetFromSingleSong(
@@ -354,6 +354,9 @@ public partial class ShowSong
         {
             pdf = converter.GetFromSingleSong(songDescriptor, song, null, null, null);
         }
+
+        //A song too long even for two columns gives no pdf
+        if (pdf == null) return;
 
         //Save the pdf locally through javascript
         await JSRuntime.InvokeVoidAsync("SaveSingleSongAsPDF",songDescriptor.Title,pdf.GetPDFAsJSON());
