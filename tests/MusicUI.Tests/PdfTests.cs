@@ -94,14 +94,14 @@ public class PdfTests
     }
 
     [Fact]
-    public void PlaylistTooLongForTwoColumnsStopsAtTheSmallestFontSize()
+    public async Task PlaylistTooLongForTwoColumnsStopsAtTheSmallestFontSize()
     {
         var playlist = new Playlist { PlaylistSets = new() { Enumerable.Range(0, 700).Select(_ => new PlaylistEntry { SongID = "a" }).ToList() } };
         var songs = new List<SongDescriptor> { new() { ID = "a", Title = "Alpha" } };
 
         var making = Task.Run(() => new PDFConverter().GetFromPlaylist(playlist, new PlaylistDescriptor { Name = "Big" }, songs));
 
-        Assert.True(making.Wait(TimeSpan.FromSeconds(10)), "the font size search did not end");
-        Assert.All(SinglePage(making.Result).TC.Skip(1), t => Assert.Equal(1, t.FS));
+        Assert.Same(making, await Task.WhenAny(making, Task.Delay(TimeSpan.FromSeconds(10))));
+        Assert.All(SinglePage(await making).TC.Skip(1), t => Assert.Equal(1, t.FS));
     }
 }
