@@ -156,7 +156,7 @@ public class PlaylistsTests : MusicUITestContext
     [Fact]
     public async Task PdfOfASongTooLongForTwoColumnsSavesNothingAndThePagesGoOn()
     {
-        // 64 lines, one of them wider than a column: PDFConverter gives null
+        // 64 lines of 40 characters, wider than a column: PDFConverter gives null
         var song = new Song { Tokens = Enumerable.Range(0, 64).SelectMany(i => new[] { new LyricsToken { Value = new string('a', 40) }, new LyricsToken("\n") }).ToList() };
         await StoreSongs((new SongDescriptor { ID = "a", Title = "Long" }, song));
         await StorePlaylist("p", "Gig", new[] { "a" });
