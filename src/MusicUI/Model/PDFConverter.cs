@@ -360,8 +360,7 @@ public class PDFConverter
             else
             {
                 //Reduce the font size
-                int fontSize = BodyFontSize;
-                BodyFontSize = fontSize - 1;
+                BodyFontSize--;
             }
         }
 

@@ -764,8 +764,7 @@ namespace MusicUI.Pages
         {
             if (setDst >= 0 && setDst < playlist.PlaylistSets.Count)
             {
-                List<PlaylistEntry> temp = new List<PlaylistEntry>();
-                temp = playlist.PlaylistSets[setSrc];
+                List<PlaylistEntry> temp = playlist.PlaylistSets[setSrc];
                 playlist.PlaylistSets[setSrc] = playlist.PlaylistSets[setDst];
                 playlist.PlaylistSets[setDst] = temp;
             }
