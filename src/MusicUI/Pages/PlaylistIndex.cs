@@ -76,7 +76,7 @@ namespace MusicUI.Pages
                 builder.AddAttribute(19, "class", "d-flex justify-content-end align-items-center");
                 builder.AddAttribute(20, "style");
                 builder.OpenComponent<DalbedexSwitch>(21);
-                builder.AddAttribute(22, "Change", EventCallback.Factory.Create<bool>(this, (Action<bool>)IsEditModeToggle));
+                builder.AddAttribute(22, "Change", EventCallback.Factory.Create<bool>(this, IsEditModeToggle));
                 builder.AddAttribute(23, "LabelBefore", true);
                 builder.AddAttribute(24, "Content", "Edit mode");
                 builder.CloseComponent();
@@ -310,8 +310,7 @@ namespace MusicUI.Pages
         {
             Console.WriteLine("NameChanged Playlist:" + playlistDescriptorIndex);
 
-            object? value = changeEventArgs.Value;
-            string stringval = value.ToString();
+            string stringval = changeEventArgs.Value.ToString();
 
             playlistDescriptors[playlistDescriptorIndex].Name = stringval.Trim();
 
@@ -321,8 +320,7 @@ namespace MusicUI.Pages
         {
             Console.WriteLine("DateChanged Playlist:" + playlistDescriptorIndex);
 
-            object? value = changeEventArgs.Value;
-            string stringval = value.ToString();
+            string stringval = changeEventArgs.Value.ToString();
 
             playlistDescriptors[playlistDescriptorIndex].Date = stringval.Trim();
 
@@ -333,8 +331,7 @@ namespace MusicUI.Pages
         {
             Console.WriteLine("CommentChanged Playlist:" + playlistDescriptorIndex);
 
-            object? value = changeEventArgs.Value;
-            string stringval = value.ToString();
+            string stringval = changeEventArgs.Value.ToString();
 
             playlistDescriptors[playlistDescriptorIndex].Comment = stringval.Trim();
 
@@ -350,21 +347,19 @@ namespace MusicUI.Pages
             DateTime now = DateTime.Now;
             newPlaylistDescriptor.ID = now.Ticks.ToString();
             newPlaylistDescriptor.DateTicks = now.Ticks;
-            newPlaylistDescriptor.Name = playlistDescriptors[playlistDescriptorIndex].Name + " - Copy"; ;
+            newPlaylistDescriptor.Name = playlistDescriptors[playlistDescriptorIndex].Name + " - Copy";
             newPlaylistDescriptor.Date = "";
             newPlaylistDescriptor.Comment = playlistDescriptors[playlistDescriptorIndex].Comment;
 
-            Playlist pl = new Playlist();
-            
             if(await Storage.PlaylistIsStored(playlistDescriptors[playlistDescriptorIndex].ID))
             {
                 playlistDescriptors.Add(newPlaylistDescriptor);
 
                 await Storage.SavePlaylistDescriptors(playlistDescriptors);
 
-                Playlist? NewPlaylist = (await Storage.LoadPlaylist(playlistDescriptors[playlistDescriptorIndex].ID)).DeepCopy();
+                Playlist newPlaylist = (await Storage.LoadPlaylist(playlistDescriptors[playlistDescriptorIndex].ID)).DeepCopy();
 
-                await Storage.SavePlaylist(newPlaylistDescriptor.ID, NewPlaylist);
+                await Storage.SavePlaylist(newPlaylistDescriptor.ID, newPlaylist);
             }
         }
     }
